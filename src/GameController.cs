@@ -169,7 +169,7 @@ public class GameController : MonoBehaviour
             gameSlowingTime -= Time.deltaTime;
 
 
-            if (gameSlowingTime <= 0)
+            if (gameSlowingTime <= 0 && !delayTime)
             {
                 delayTime = true;
                 Time.timeScale = 1;
@@ -235,7 +235,7 @@ public class GameController : MonoBehaviour
 
         // Clearing the flag before Invoke makes each wave trigger fire once. Invoke finds methods
         // by name string, so renaming a wave method means updating the string.
-        if (NumberOfWaypoints.Length < 2)
+        if (NumberOfWaypoints.Length < 3)
         {
             if (NumberOfWaypoints[0].transform.childCount <= 1 && AIPackActive[0])
             {
@@ -384,13 +384,13 @@ public class GameController : MonoBehaviour
             }
 
             deathAds = true;
-            // GameObject.Find only sees active objects, so this lookup has to run before the
-            // player is deactivated.
+            // GameObject.Find only sees active objects, so these lookups, HidePlayingScreen's too,
+            // have to run before the player and the ammo text are deactivated.
+            HidePlayingScreen();
             GameObject.Find("!!!FPS Player").SetActive(false);
             GameObject.Find("AmmoText(Clone)").SetActive(false);
             gameOverUI.SetActive(true);
             playerHealth = fpsPlayer.hitPoints;
-            HidePlayingScreen();
         }
         
     }
