@@ -235,7 +235,7 @@ public class GameController : MonoBehaviour
 
         // Clearing the flag before Invoke makes each wave trigger fire once. Invoke finds methods
         // by name string, so renaming a wave method means updating the string.
-        if (NumberOfWaypoints.Length < 3)
+        if (NumberOfWaypoints.Length > 1)
         {
             if (NumberOfWaypoints[0].transform.childCount <= 1 && AIPackActive[0])
             {
@@ -244,7 +244,7 @@ public class GameController : MonoBehaviour
             }
         }
 
-        else
+        if (NumberOfWaypoints.Length > 2)
         {
             if (NumberOfWaypoints[1].transform.childCount <= 0 && AIPackActive[1])
             {

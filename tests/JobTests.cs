@@ -324,18 +324,22 @@ public class JobTests
     }
 
     [Fact]
-    public void WithThreePacksAnEmptySecondPackCallsInTheThirdASecondLater()
+    public void WithThreePacksEachEmptiedPackCallsInTheNextAndALonePackCallsInNone()
     {
         Mission();
         var third = new GameObject("AIPack3");
         third.SetActive(false);
         Controller.NumberOfWaypoints = Controller.NumberOfWaypoints.Append(third).ToArray();
-        Controller.AIPackActive = new[] { false, true, false };
-        Obj("AIPack2").SetActive(true);
+        Controller.AIPackActive = new[] { true, false, false };
+        Do("kill Enemy1", "wait 0.04");
+        Assert.True(On("AIPack2"));
         Do("kill Enemy3", "kill Enemy4", "wait 0.9");
         Assert.False(third.activeSelf);
         Do("wait 0.2");
         Assert.True(third.activeSelf);
+        Controller.NumberOfWaypoints = new[] { third };
+        Controller.AIPackActive = new[] { true };
+        Do("wait 0.04");
     }
 
     [Fact]
