@@ -50,7 +50,7 @@ public class DamageReceiver : MonoBehaviour
 					explodePos = new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z);
 					t.particleEmitter.transform.position = explodePos ;
 				}
-				t.particleEmitter.transform.rotation = Quaternion.FromToRotation(Vector3.up, transform.transform.up);
+				t.particleEmitter.transform.rotation = Quaternion.FromToRotation(Vector3.up, transform.up);
 				
 								
 				t.particleEmitter.Emit();
@@ -66,7 +66,7 @@ public class DamageReceiver : MonoBehaviour
 		{
 			var deadClone = Instantiate(deadReplacement, transform.position, transform.rotation) as Rigidbody;
 			// Copy speed
-			deadClone.rigidbody.velocity = rigidbody.velocity;
+			deadClone.velocity = rigidbody.velocity;
 			deadClone.angularVelocity = rigidbody.angularVelocity;
 			
 			// Destroy after 4 seconds
