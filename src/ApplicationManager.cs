@@ -42,7 +42,7 @@ public class ApplicationManager : MonoBehaviour
         sceneManager = GameEnvironment.Instance.SceneManger;
 
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < levelNames.Length; i++)
         {
             // Index i holds level i + 1, e.g. levelNames[0] = "SWATLevel1" and levelNames[5] =
             // "SWATLevel6".
