@@ -8,14 +8,14 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of JOBS.md, through the example's scenes and commands; then the rules they rest on.
-public class JobTests
+// The game's actions, through the example's scenes and commands; then the rules they rest on.
+public class GameTests
 {
     readonly StringWriter output = new StringWriter();
 
     static readonly string[] AllTargets = { "kill Enemy1", "kill Enemy2", "kill Enemy3", "kill Enemy4", "kill SoldierNPCSniper", "kill Old-timer bomb prefab", "hit MachineGun1 100", "wait 1.5" };
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         Program.Boot();
